@@ -1,0 +1,54 @@
+using System;
+using System.Collections;
+using PelteTo;
+using I2.Loc;
+using UnityEngine;
+
+public class Zenvilin : MonoBehaviour 
+{
+	public CAUserKey myKey;
+	public UILabel expirationDate;
+
+	private IEnumerator Start ()
+	{
+		while (myKey == null)
+		{
+			yield return null;
+		}
+
+		DateTime registered = DateTime.Parse(myKey.RegisterDateTime);
+
+		TimeSpan span = registered.Subtract(DateTime.Now);
+
+		int days =  ((int)span.TotalDays) + myKey.LimitedDays;
+			
+		if (days < 0)
+		{
+			expirationDate.color = Color.red;
+			expirationDate.text = "This key has expired";
+		}
+		else if(days == 0)
+		{
+			expirationDate.color = Color.yellow;
+			expirationDate.text = "This key expires today";
+		}
+		else if (days == 1)
+		{
+			expirationDate.color = Color.yellow;
+			expirationDate.text = "This key expires tomorrow";
+		}
+		else
+		{
+			if (days < 5)
+			{
+				expirationDate.color = Color.yellow;
+			}
+			else
+			{
+				expirationDate.color = Color.green;
+			}
+			
+			expirationDate.text = "This key expires in " + days + " " + ScriptLocalization_CS.Get("days");
+		}
+	}
+}

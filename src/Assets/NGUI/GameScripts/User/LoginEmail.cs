@@ -1,0 +1,45 @@
+using UnityEngine;
+using PelteTo;
+
+public class LoginEmail : MonoBehaviour 
+{
+	UIInput myInput;
+
+	void Awake()
+	{
+		NotificationCenter.DefaultCenter().AddObserver(this, "ActivationIsSeccessful");
+		NotificationCenter.DefaultCenter().AddObserver(this, "ShowLogin");
+	}
+
+	// Use this for initialization
+	void Start ()
+	{
+		myInput = GetComponent<UIInput>();
+	}
+
+	void OnDestroy()
+	{
+		NotificationCenter.DefaultCenter().RemoveObserver(this, "ActivationIsSeccessful");
+		NotificationCenter.DefaultCenter().RemoveObserver(this, "ShowLogin");
+	}
+
+	void ActivationIsSeccessful()
+	{
+		if (User.use.currentUser.Email != string.Empty)
+		{
+			myInput.value = User.use.currentUser.Email;
+		}
+	}
+
+	void ShowLogin()
+	{
+		if (PelteTo.User.use.currentUser == null || PelteTo.User.use.currentUser.Email == null)
+		{
+			myInput.value = string.Empty;
+		}
+		else
+		{
+			myInput.value = PelteTo.User.use.currentUser.Email;
+		}
+	}
+}

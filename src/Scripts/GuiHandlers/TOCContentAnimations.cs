@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TOCContentAnimations : MonoBehaviour {
+		
+	public void Sobuku()
+	{
+		Destroy(gameObject);
+	}
+}

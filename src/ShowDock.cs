@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace FocusPanelLogic{
+public class ShowDock : MonoBehaviour {
+}
+}
