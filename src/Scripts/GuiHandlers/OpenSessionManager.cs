@@ -28,7 +28,7 @@ public class OpenSessionManager : MonoBehaviour
 		NotificationCenter.DefaultCenter().AddObserver(this, "WebDirToggled");
 
 		//by default, go to web
-		if (PelteTo.ApplicationVariables.use.osPlatform == PelteTo.ApplicationVariables.OsPlatform.web )
+		if (PelteTo.ApplicationVariables.use.osPlatform == PelteTo.ApplicationVariables.OSPlatform.Web )
 		{
 			web = true;
 			local = false;

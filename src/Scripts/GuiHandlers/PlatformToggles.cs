@@ -70,7 +70,7 @@ public class PlatformToggles : MonoBehaviour {
 			//set toggle values
 			desktop.SetToggle(true);
 
-			if(PelteTo.ApplicationVariables.use.osPlatform == PelteTo.ApplicationVariables.OsPlatform.web)
+			if(PelteTo.ApplicationVariables.use.osPlatform == PelteTo.ApplicationVariables.OSPlatform.Web)
 			{
 				SetScene(ObvoRa.SceneManager.use.caWeb);
 			}

@@ -5,7 +5,7 @@ public class ShowWebpageOnClick : MonoBehaviour {
 
     void OnClick()
     {
-        if (PelteTo.ApplicationVariables.use.osPlatform == PelteTo.ApplicationVariables.OsPlatform.web)
+        if (PelteTo.ApplicationVariables.use.osPlatform == PelteTo.ApplicationVariables.OSPlatform.Web)
         {
             Application.ExternalCall("window.open", URL, "_blank");
         }

@@ -4,6 +4,7 @@ using UnityEngine;
 using CyberAnatomy;
 using FocusPanelLogic;
 using I2.Loc;
+using ObvoRa;
 
 namespace PelteTo
 {
@@ -11,7 +12,7 @@ namespace PelteTo
 	{
 		private static ApplicationVariables _use;
 		
-		public enum OSPlatform { Web, PC, OSX, Linux, Unknown };
+		public enum OSPlatform { Web, PC, OSX, Linux, Unknown, IOS };
 		private OSPlatform _osPlatform = OSPlatform.Unknown;
 		
 		public enum HardwarePlatform { Desktop, VR, zSpace, NA};

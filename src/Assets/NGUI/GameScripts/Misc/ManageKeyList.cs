@@ -115,7 +115,7 @@ public class ManageKeyList : MonoBehaviour
 
 	string GetKeyTitle(CAUserKey caKey)
 	{
-		if ((int)PelteTo.ProductManager.use.product != (int)PelteTo.Product.ProductName.ObvoRa)
+		if ((int)PelteTo.ProductManager.use.product != (int)PelteTo.ProductManager.Product.ObvoRa)
 		{
 			if (caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.CSStandalone))
 			{
@@ -189,7 +189,7 @@ public class ManageKeyList : MonoBehaviour
 		nonApplicableKeys = new List<CAUserKey>();
 		int daysLeftOnApplicable = 0;
 		CAUserKey caKeyWithLongestExpiration = null;
-		bool isIOS = (PelteTo.ApplicationVariables.use.osPlatform == ApplicationVariables.OSType.IOS) ? true : false;
+		bool isIOS = (PelteTo.ApplicationVariables.use.osPlatform == ApplicationVariables.OSPlatform.IOS) ? true : false;
 		foreach (CAUserKey caKey in PelteTo.User.use.awsSession.UserKeys)
 		{
 			if (IsUserKey(caKey) || IsHardwareKey(caKey))
@@ -290,7 +290,7 @@ public class ManageKeyList : MonoBehaviour
 	void MakeApplicableKeyList_v2(out List<CAUserKey> applicableKeys)
 	{
 		applicableKeys = new List<CAUserKey>();
-		bool isIOS = (PelteTo.ApplicationVariables.use.osPlatform == ApplicationVariables.OSType.IOS) ? true : false;
+		bool isIOS = (PelteTo.ApplicationVariables.use.osPlatform == ApplicationVariables.OSPlatform.IOS) ? true : false;
 
 		foreach (CAUserKey caKey in PelteTo.User.use.awsSession.UserKeys)
 		{
@@ -315,7 +315,7 @@ public class ManageKeyList : MonoBehaviour
 
 	bool IsUserKey(CAUserKey caKey)
 	{
-		if ((int)PelteTo.ProductManager.use.product != (int)PelteTo.Product.ProductName.ObvoRa)
+		if ((int)PelteTo.ProductManager.use.product != (int)PelteTo.ProductManager.Product.ObvoRa)
 		{
 			if ((caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.Demo_30Day)) ||
 			    (caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.CSUser_Expires)))
@@ -347,7 +347,7 @@ public class ManageKeyList : MonoBehaviour
 
 	bool IsHardwareKey(CAUserKey caKey)
 	{
-		if ((int)PelteTo.ProductManager.use.product != (int)PelteTo.Product.ProductName.ObvoRa)
+		if ((int)PelteTo.ProductManager.use.product != (int)PelteTo.ProductManager.Product.ObvoRa)
 		{
 			if ((caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.CSStandalone)) ||
 			    (caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.VREnabled_CS)) ||
@@ -409,7 +409,7 @@ public class ManageKeyList : MonoBehaviour
 		}
 		else if (KeyTypeIdLookup.use.IsFloatingKeyType(key.KeyTypeId))
 		{
-			if (PelteTo.ApplicationVariables.use.osPlatform != PelteTo.ApplicationVariables.OSType.IOS)
+			if (PelteTo.ApplicationVariables.use.osPlatform != PelteTo.ApplicationVariables.OSPlatform.IOS)
 			{
 				if (LocalKeyController.use.IsUsingKey(key.UniqueId))
 				{

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// turns the browser window toward the viewer
+public class WindowAutoYawSN : MonoBehaviour
+{
+}
