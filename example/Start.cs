@@ -21,6 +21,7 @@ public static class Start
 		GameObject menuScene = new GameObject("MenuControllers");
 		menuScene.AddComponent<CodeController>();
 		menuScene.AddComponent<ResetPasswordController>();
+		menuScene.AddComponent<RegistrationController>();
 
 		while (!stop && !Engine.quitRequested && Time.time < seconds)
 		{

@@ -90,6 +90,29 @@ public static class CAService
 		public CAContentBase GetResponse() { return Response<CAContentBase>(); }
 	}
 
+	public class RegisterUser : Request
+	{
+		public RegisterUser(CAUser user) : base("RegisterUser")
+		{
+			form.AddField("email", user.Email);
+			form.AddField("password", user.Password);
+			form.AddField("username", user.UserName);
+		}
+
+		public CAContentBase GetResponse() { return Response<CAContentBase>(); }
+	}
+
+	public class ActivateAccount : Request
+	{
+		public ActivateAccount(string email, string code) : base("ActivateAccount")
+		{
+			form.AddField("email", email);
+			form.AddField("code", code);
+		}
+
+		public CAContentBase GetResponse() { return Response<CAContentBase>(); }
+	}
+
 	// licence call: consume is 1 to take a floating key to this machine, -1 to give it back, 0 to add it to the account
 	public class RegisterKey : Request
 	{

@@ -101,8 +101,8 @@ namespace PelteTo {
 
             string serialized = Utilities.Serialize<CAUser>(currentUser);
             string encrypted = CryptKeeper.EncryptString(serialized, "RememberUser", "SALT_PLACEHOLDER", "IV_PLACEHOLDER");
-            PlayerPrefs.SetString("CAUserToRemember", encrypted);
-            PlayerPrefs.SetInt("RememberCAUser", 1);
+            PlayerPrefs.SetString("UserToRemember", encrypted);
+            PlayerPrefs.SetInt("RememberUser", 1);
             rememberMe = true;
         }
 
@@ -110,6 +110,8 @@ namespace PelteTo {
             Debug.Log("Cleared");
             PlayerPrefs.DeleteKey("CA_RememberUser");
             PlayerPrefs.DeleteKey("CA_RememberPass");
+            PlayerPrefs.DeleteKey("UserToRemember");
+            PlayerPrefs.DeleteKey("RememberUser");
             rememberMe = false;
         }
 
