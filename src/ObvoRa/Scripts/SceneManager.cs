@@ -1,14 +1,15 @@
 using PelteTo;
+using UnityEngine;
 
 namespace ObvoRa
 {
-	// the scenes to load (skeleton: the table of contents issue fills it in)
+	// the scenes to load; the last chosen one is remembered
 	public class SceneManager : SpawnedSingleton
 	{
 		private static SceneManager _use;
 
 		public string caSceneToUse;
-		public string caDesktop = "CA_Desktop", caVR, caZSpace, caWeb;
+		public string caDesktop = "CA_Desktop", caVR = "CA_VR", caZSpace = "CA_zSpace", caWeb = "CA_Web";
 
 		public static SceneManager use
 		{
@@ -25,6 +26,7 @@ namespace ObvoRa
 		private void Awake()
 		{
 			_use = this;
+			caSceneToUse = PlayerPrefs.GetString("CA_LastCAScene", caDesktop);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 namespace PelteTo
 {
-	// a session saved on the web (skeleton: the table of contents issue fills it in)
+	// a session saved on the web
 	public class CAFile
 	{
 		public string Title;
