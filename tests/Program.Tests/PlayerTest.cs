@@ -23,6 +23,8 @@ public abstract class PlayerTest : IDisposable
 		// ApplicationVariables names a Windows path for the saved platform; elsewhere that is a file name in the current folder.
 		Directory.SetCurrentDirectory(dataFolder);
 		typeof(Controller).GetField("ApplicationShuttingDown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		VRController.canDoVR = false;
+		SystemInfo.graphicsDeviceVersion = "NULL 1.0 [1.0]";
 		Application.logMessageReceived += CollectErrors;
 	}
 

@@ -1,7 +1,11 @@
 using UnityEngine;
 
-// enables or disables a group of buttons (skeleton: the settings issue fills it in)
+// enables or disables every button on this object and under it
 public class SetAllButtonsEnabledState : MonoBehaviour
 {
-	public void SetButtonsEnabled(bool isEnabled) { }
+	public void SetButtonsEnabled(bool isEnabled)
+	{
+		foreach (UIButton button in GetComponentsInChildren<UIButton>(true))
+			button.isEnabled = isEnabled;
+	}
 }

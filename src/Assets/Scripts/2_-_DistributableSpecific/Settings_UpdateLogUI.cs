@@ -11,7 +11,7 @@ public class Settings_UpdateLogUI : MonoBehaviour {
 
 	public void ClickOnOpenLog(){
        Log.use.WriteLogToApplicationData();
-       Process.Start(Log.use.GetLogOutputPath());
+       Process.Start(new ProcessStartInfo(Log.use.GetLogOutputPath()) { UseShellExecute = true });
 		
 	}
 	public void ClickOnCopyLog(){

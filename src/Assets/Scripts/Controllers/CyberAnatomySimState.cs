@@ -1,10 +1,23 @@
+using System;
+
 namespace CyberAnatomy
 {
-	// the simulation's state (skeleton: the settings issue fills it in)
+	// the simulation's state: use is the one in the scene; TriggerNewSimState tells its listeners to start a new state
 	public class CyberAnatomySimState : PelteTo.Controller
 	{
 		public static CyberAnatomySimState use;
 
-		public void TriggerNewSimState() { }
+		public event Action OnNewSimState;
+
+		private void Awake()
+		{
+			use = this;
+		}
+
+		public void TriggerNewSimState()
+		{
+			UnityEngine.Debug.Log("New sim state");
+			if (OnNewSimState != null) OnNewSimState();
+		}
 	}
 }

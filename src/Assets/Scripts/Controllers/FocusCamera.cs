@@ -2,12 +2,15 @@ using UnityEngine;
 
 namespace PelteTo
 {
-	// the scene's camera (skeleton: the settings issue fills it in)
+	// the camera the scene is seen through
 	public class FocusCamera : SpawnedSingleton
 	{
 		private static FocusCamera _use;
 
-		public Camera focusCamera;
+		public Camera focusCamera
+		{
+			get { return Camera.main; }
+		}
 
 		public static FocusCamera use
 		{

@@ -1,7 +1,7 @@
 
 namespace PelteTo
 {
-	// the 3D mouse (skeleton: the settings issue fills it in)
+	// the 3D mouse: whether the hardware platform uses it
 	public class Mouse3DController : SpawnedSingleton
 	{
 		private static Mouse3DController _use;

@@ -1,7 +1,8 @@
+using UnityEngine;
 
 namespace PelteTo
 {
-	// stereoscopic 3D (skeleton: the settings issue fills it in)
+	// stereoscopic 3D: the stereo effect and the eye order follow the VR settings' notifications
 	public class VRController : SpawnedSingleton
 	{
 		private static VRController _use;
@@ -9,6 +10,7 @@ namespace PelteTo
 		public static bool canDoVR;
 		public float stereoEffect = 0.5f;
 		public bool enableStereoscopic;
+		public bool eyesFlipped;
 
 		public static VRController use
 		{
@@ -25,6 +27,19 @@ namespace PelteTo
 		private void Awake()
 		{
 			_use = this;
+			NotificationCenter.DefaultCenter().AddObserver(this, "VR_SetStereoEffect");
+			NotificationCenter.DefaultCenter().AddObserver(this, "VR_FlipEyes");
+		}
+
+		private void VR_SetStereoEffect(Notification n)
+		{
+			stereoEffect = (float)n.data;
+		}
+
+		private void VR_FlipEyes()
+		{
+			eyesFlipped = !eyesFlipped;
+			Debug.Log("VR eyes flipped: " + eyesFlipped);
 		}
 	}
 }

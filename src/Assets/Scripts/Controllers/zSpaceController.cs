@@ -1,6 +1,6 @@
 namespace PelteTo
 {
-	// the zSpace display (skeleton: the settings issue fills it in)
+	// the zSpace display: whether the hardware platform uses it
 	public static class zSpaceController
 	{
 		public static bool isUsingZSpace;
