@@ -169,6 +169,7 @@ namespace PelteTo {
                         userCanAccessCloudSessions = CheckIfCanAccessCloud();
 
                         NotificationCenter.DefaultCenter().PostNotification(this, "LoginIsSeccessful");
+                        NotificationCenter.DefaultCenter().PostNotification(this, "ResetCurrentLanguage");
 
                         Debug.Log("Logged in as " + currentUser.Email);
                     } else {
