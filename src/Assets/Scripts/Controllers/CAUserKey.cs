@@ -1,6 +1,6 @@
 using System;
 
-// a licence key as the service and LocalLicense.xml hold it (skeleton: the licence issue fills it in)
+// a licence key as the service and LocalLicense.xml hold it
 [Serializable]
 public class CAUserKey
 {
@@ -14,7 +14,15 @@ public class CAUserKey
 	public int LimitedDays;
 	public int MaxSeats;
 
-	public int DaysLeft() { return 0; }
+	// -1: no expiry date; 0: expired; else the days left, a part day counting as one
+	public int DaysLeft()
+	{
+		if (HasExpirationDate != 1) return -1;
+		DateTime expires;
+		if (!DateTime.TryParse(ExpirationDateTime, out expires)) return 0;
+		double days = expires.Subtract(DateTime.Now).TotalDays;
+		return days <= 0 ? 0 : (int)Math.Ceiling(days);
+	}
 
-	public bool IsExpired() { return true; }
+	public bool IsExpired() { return DaysLeft() == 0; }
 }

@@ -216,7 +216,7 @@ namespace PelteTo
 			LocalLicense v3License = Utilities.DeserializeFromFile<LocalLicense>(path);
 			
 			
-			if (v3License.localKeys == null)
+			if (v3License == null || v3License.localKeys == null)
 			{
 				Debug.LogWarning("Failed to deserailize local keys.");
 				return;
