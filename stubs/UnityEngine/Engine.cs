@@ -371,9 +371,8 @@ namespace UnityEngine
 				object yielded = top.Current;
 				if (yielded is IEnumerator nested) { r.stack.Push(nested); continue; }
 				if (yielded is WaitForSeconds wait) wait.until = time + wait.seconds;
-				if (yielded == null || yielded is int) r.resumeFrame = frameCount + 1;
 				r.waitingOn = yielded;
-				if (r.waitingOn is WaitForSeconds || r.waitingOn is CustomYieldInstruction || r.waitingOn is Coroutine) r.resumeFrame = frameCount + 1;
+				r.resumeFrame = frameCount + 1;
 				return;
 			}
 		}
