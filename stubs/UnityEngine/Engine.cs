@@ -38,6 +38,7 @@ namespace UnityEngine
 		internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		private static HashSet<KeyCode> keysPressed = new HashSet<KeyCode>();
 		private static readonly Dictionary<string, MethodInfo[]> methodCache = new Dictionary<string, MethodInfo[]>();
+		private static readonly MethodInfo cloneMethod = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
 		/// <summary>What the scripts asked of a browser (OpenURL, ExternalEval, ExternalCall): there is none here.</summary>
 		public static readonly List<string> browserRequests = new List<string>();
@@ -254,13 +255,29 @@ namespace UnityEngine
 						IList copied = f.FieldType.IsArray ? (IList)((Array)list).Clone() : (IList)Activator.CreateInstance(f.FieldType);
 						for (int i = 0; i < list.Count; i++)
 						{
-							object item = list[i] is Object io && map.TryGetValue(io, out Object m) ? m : list[i];
+							object item = Remap(list[i], map);
 							if (f.FieldType.IsArray) copied[i] = item; else copied.Add(item);
 						}
 						f.SetValue(copy, copied);
 					}
 				}
 			}
+		}
+
+		// as Unity's serialiser does: a reference into the cloned tree points to the copy, in an Object or in a plain
+		// item holding a callback (NGUI's EventDelegate), which is copied with its callback bound to the copy
+		private static object Remap(object item, Dictionary<Object, Object> map)
+		{
+			if (item is Object o) return map.TryGetValue(o, out Object m) ? m : item;
+			if (item == null || item.GetType().IsValueType || item is string) return item;
+			object copy = null;
+			foreach (FieldInfo f in item.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (f.GetValue(item) is Delegate d && d.Target is Object t && map.TryGetValue(t, out Object target))
+				{
+					copy = copy ?? cloneMethod.Invoke(item, null);
+					f.SetValue(copy, Delegate.CreateDelegate(d.GetType(), target, d.Method));
+				}
+			return copy ?? item;
 		}
 
 		// ---------- messages ----------

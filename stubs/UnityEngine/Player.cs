@@ -38,7 +38,7 @@ namespace UnityEngine
 			platform = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer
 				: RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 			dataPath = Path.Combine(AppContext.BaseDirectory, "Assets");
-			persistentDataPath = persistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "unity3d", "PelteTo", "ObvoRa");
+			persistentDataPath = persistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "unity3d", "PelteTo", "ObvoRa");
 			loadedLevelName = string.Empty;
 		}
 

@@ -234,24 +234,24 @@ public class LicenceTests : PlayerTest, IDisposable
 	}
 
 	[Fact]
-	public void AuthorisationFlags()
+	public void AuthorisationFlagsFollowTheValidKeysOnThisMachineAlone()
 	{
 		StartPlayer();
 		Catcher c = Catch("AuthorizationFlagsHaveBeenUpdated");
 		AuthorizeApplication auth = AuthorizeApplication.use;
-		SignIn(Key(K.VREnabled, 1), Key(K.zSpaceEnabled, -1), Key(K.CSStandalone));
+		SignIn(Key(K.VREnabled_Floating, 10), Key(K.zSpaceEnabled), Key(K.CAStandalone));
+		Assert.False(auth.isAuthorizedForVR || auth.isAuthorizedForZSpace || auth.isAuthorizedForStandalone);
+
+		Post("AddLocalKey", Key(K.VREnabled, 1));
+		Post("AddLocalKey", Key(K.zSpaceEnabled, -1));
+		Post("AddLocalKey", Key(K.CSStandalone));
 		Assert.True(auth.isAuthorizedForVR && !auth.isAuthorizedForZSpace && !auth.isAuthorizedForStandalone);
-		auth.UpdateFlags();
-		Assert.Single(c.got);
+		Assert.Equal(3, c.got.Count);
 
 		ProductManager.use.product = ProductManager.Product.QuareRa;
 		auth.UpdateFlags();
 		Assert.True(auth.isAuthorizedForStandalone && !auth.isAuthorizedForVR);
-		Post("ClickLogout");
-		Engine.Frame();
-		Assert.False(auth.isAuthorizedForStandalone);
 		Post("AddLocalKey", Key(K.zSpaceEnabled_CS));
 		Assert.True(auth.isAuthorizedForZSpace);
-		Assert.Equal(4, c.got.Count);
 	}
 }

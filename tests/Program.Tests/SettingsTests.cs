@@ -16,16 +16,17 @@ public class SettingsTests : PlayerTest
 {
 	static GameObject Go() { return new GameObject(); }
 
-	static void Post(string name) { NotificationCenter.DefaultCenter().PostNotification(null, name); }
+	static void Post(string name, object data = null) { NotificationCenter.DefaultCenter().PostNotification(null, name, data); }
 
 	static void Windows() { Application.platform = RuntimePlatform.WindowsPlayer; SystemInfo.graphicsDeviceVersion = "OpenGL 4.5"; }
 
-	// in place of keys
-	static void Authorize(bool vr, bool zSpace)
+	static void StartPlayer() { Make<LoadCommonControllers>(); Engine.Frames(2); }
+
+	// keys taken to this machine, as CodeController adds them
+	static void Authorize(params KeyTypeIdLookup.KeyTypeName[] types)
 	{
-		foreach (string p in new[] { "VR", "ZSpace" })
-			typeof(AuthorizeApplication).GetProperty("isAuthorizedFor" + p).SetValue(AuthorizeApplication.use, p == "VR" ? vr : zSpace);
-		Post("AuthorizationFlagsHaveBeenUpdated");
+		foreach (KeyTypeIdLookup.KeyTypeName t in types)
+			Post("AddLocalKey", new CAUserKey { UniqueId = t.ToString(), KeyTypeId = KeyTypeIdLookup.use.GetId(t) });
 	}
 
 	static Settings_UpdatePlatformsUI PlatformsUI()
@@ -43,7 +44,10 @@ public class SettingsTests : PlayerTest
 	public void PlatformButtonsShowAuthorisedOnesSwitchAndApply()
 	{
 		Windows();
-		Authorize(true, false);
+		StartPlayer();
+		Assert.Equal(AV.HardwarePlatform.Desktop, AV.use.hardwarePlatform);
+		Authorize(KeyTypeIdLookup.KeyTypeName.VREnabled);
+		Post("SetPlatformToVR");
 		int changes = 0;
 		Make<CyberAnatomySimState>().OnNewSimState += () => changes++;
 		Make<FocusMenuManager>().OnChange += () => changes++;
@@ -62,19 +66,22 @@ public class SettingsTests : PlayerTest
 	public void SavedPlatformReadBackUnauthorisedFallsBackHiddenOffWindows()
 	{
 		Windows();
+		StartPlayer();
+		Authorize(KeyTypeIdLookup.KeyTypeName.zSpaceEnabled);
 		PlatformsUI();
 		Post("SetPlatformToZSpace");
 		Assert.True(zSpaceController.isUsingZSpace && VRController.use.enableStereoscopic && !Mouse3DController.use.enable3DMouse);
 		Restart();
 		Windows();
 		Assert.Equal(AV.HardwarePlatform.zSpace, AV.use.hardwarePlatform);
-		Settings_UpdatePlatformsUI ui = PlatformsUI();
-		Authorize(false, false);
+		File.Delete(PathManager.use.commonApplicationData + "/LocalLicense.xml");
+		StartPlayer();
 		Assert.Equal(AV.HardwarePlatform.Desktop, AV.use.hardwarePlatform);
-		Assert.False(ui.gameObject.activeSelf);
+		Assert.False(PlatformsUI().gameObject.activeSelf);
 
 		Restart();
-		Authorize(true, true);
+		StartPlayer();
+		Authorize(KeyTypeIdLookup.KeyTypeName.VREnabled, KeyTypeIdLookup.KeyTypeName.zSpaceEnabled);
 		Assert.False(PlatformsUI().gameObject.activeSelf);
 	}
 
@@ -107,30 +114,42 @@ public class SettingsTests : PlayerTest
 		{
 			AV.use.language = name;
 			Assert.NotEqual(previous, previous = LocalizationManager.CurrentLanguage);
-			foreach (string term in "Return,Activate,days,for Desktop,for zSpace,for Stereoscopic 3D,Demo User,Enable,Days Left,Effect:,Full screen,Exit full screen".Split(','))
+			foreach (string term in "Return,Activate,days,for Desktop,for zSpace,for Stereoscopic 3D,Demo User,Enable,Days Left,Effect:,Full screen,Exit full screen,No Expiration,Expired,Seats".Split(','))
 				Assert.NotNull(LocalizationManager.GetTermTranslation(term));
 		}
+		AV.use.language = AV.LanguageName.French;
+		Assert.Equal("Sans expiration,Expiré,Postes", string.Join(",", ScriptLocalization_CS.Get("No Expiration"), ScriptLocalization_CS.Get("Expired"), ScriptLocalization_CS.Get("Seats")));
 		Assert.Empty(errors);
 	}
 
-	[Fact]
-	public void VRSliderAndFlipReachVRControllerSettingsSaved()
+	// the VR settings of the settings scene, wired as it wires them
+	static ManageSettings VRSettingsScene()
 	{
 		Windows();
 		Application.LoadLevel("TOC_Desktop");
 		Settings_UpdateVRUI vr = Make<Settings_UpdateVRUI>();
 		vr.discription = Go(); vr.VRUI = Go(); vr.slider = Make<UISlider>(); vr.sliderLabel = Make<UILabel>();
-		ManageSettings settings = Make<ManageSettings>();
+		ManageSettings settings = vr.gameObject.AddComponent<ManageSettings>();
 		settings.VRToggle = Make<UIToggle>(); settings.VREffect = vr.slider;
 		EventDelegate.Add(vr.slider.onChange, settings.VREffectOnValueChange);
 		Engine.Frame();
-		vr.slider.value = 0.3f;
+		return settings;
+	}
+
+	[Fact]
+	public void VRSliderAndFlipReachVRControllerSettingsSavedAndKept()
+	{
+		Settings_UpdateVRUI vr = VRSettingsScene().GetComponent<Settings_UpdateVRUI>();
+		vr.slider.value = 0.85f;
 		Engine.Frame();
-		Assert.Equal("Effect: 30%", vr.sliderLabel.text);
-		Assert.Equal((0.3f, 0.3f), (VRController.use.stereoEffect, PlayerPrefs.GetFloat("ObvoRa_VREffect")));
+		Assert.Equal("Effect: 85%", vr.sliderLabel.text);
+		Assert.Equal((0.85f, 0.85f), (VRController.use.stereoEffect, PlayerPrefs.GetFloat("ObvoRa_VREffect")));
 		vr.OnFlipEyes();
 		Assert.True(VRController.use.eyesFlipped);
 
+		Restart();
+		ManageSettings settings = VRSettingsScene();
+		Assert.Equal((0.85f, 0.85f, 0.85f), (VRController.use.stereoEffect, settings.VREffect.value, PlayerPrefs.GetFloat("ObvoRa_VREffect")));
 		settings.VRToggle.value = true;
 		Post("ClickOnVRToggle");
 		Assert.Equal((1, "TOC_zSpace"), (PlayerPrefs.GetInt("ObvoRa_VREnable"), Application.loadedLevelName));

@@ -225,11 +225,14 @@ public class TocTests : PlayerTest
 	public void WebSessionItemSendsItsFileUpwardsAndCopiesItsLink()
 	{
 		SessionList list = Make<SessionList>();
-		GameObject go = Child(list.gameObject, "Item");
-		UIButton button = go.AddComponent<UIButton>();
-		DirectoryItem_Web item = go.AddComponent<DirectoryItem_Web>();
+		GameObject prefab = Engine.Prefab("Item");
+		prefab.AddComponent<UIButton>();
+		DirectoryItem_Web item = prefab.AddComponent<DirectoryItem_Web>();
 		Wire(item);
 		EventDelegate.Add(item.linkFeedback.AddComponent<TweenAlpha>().onFinished, item.LinkFeedbackComplete);
+		GameObject go = NGUITools.AddChild(list.gameObject, prefab);
+		UIButton button = go.GetComponent<UIButton>();
+		item = go.GetComponent<DirectoryItem_Web>();
 		item.myCAFile = new CAFile { Title = "Heart", Description = "Valves", S3Name = "s1" };
 		Engine.Frame();
 		Assert.Equal("Heart Valves", item.myTitle.text + " " + item.myDisc.text);

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace ObvoRa
 {
-	// what the valid keys authorise: the local keys and those of the signed-in user
+	// what the valid keys on this machine authorise
 	public class AuthorizeApplication : SpawnedSingleton
 	{
 		private static AuthorizeApplication _use;
@@ -30,49 +30,23 @@ namespace ObvoRa
 		private void Awake()
 		{
 			_use = this;
-			NotificationCenter.DefaultCenter().AddObserver(this, "LoginIsSeccessful");
-			NotificationCenter.DefaultCenter().AddObserver(this, "ClickLogout");
 			localKeyController = LocalKeyController.use;
 			localKeyController.OnLocalKeyChange += UpdateFlags;
-			UpdateFlags();
 		}
 
 		private void OnDestroy()
 		{
-			NotificationCenter.DefaultCenter().RemoveObserver(this, "LoginIsSeccessful");
-			NotificationCenter.DefaultCenter().RemoveObserver(this, "ClickLogout");
 			if (localKeyController) localKeyController.OnLocalKeyChange -= UpdateFlags;
 		}
 
-		private void LoginIsSeccessful()
-		{
-			UpdateFlags();
-		}
-
-		private void ClickLogout()
-		{
-			// after User has dropped the session on the same message
-			Invoke("UpdateFlags", 0f);
-		}
-
+		// a key authorises this machine once it is on it: the local keys alone count
 		public void UpdateFlags()
 		{
-			List<CAUserKey> keys = new List<CAUserKey>();
-			if (localKeyController.myLicense != null)
-				keys.AddRange(localKeyController.myLocalKeys.keys);
-			if (User.use.userIsAuthenticated && User.use.awsSession != null && User.use.awsSession.UserKeys != null)
-				keys.AddRange(User.use.awsSession.UserKeys);
-
-			bool standalone = HasValidKey(keys, ProductManager.use.standaloneKeyIDs);
-			bool vr = HasValidKey(keys, ProductManager.use.vrKeyIDs);
-			bool zSpace = HasValidKey(keys, ProductManager.use.zSpaceKeyIDs);
-			if (standalone == isAuthorizedForStandalone && vr == isAuthorizedForVR && zSpace == isAuthorizedForZSpace)
-				return;
-
-			isAuthorizedForStandalone = standalone;
-			isAuthorizedForVR = vr;
-			isAuthorizedForZSpace = zSpace;
-			Debug.Log("Authorized for standalone: " + standalone + ", VR: " + vr + ", zSpace: " + zSpace);
+			List<CAUserKey> keys = localKeyController.myLicense != null ? localKeyController.myLocalKeys.keys : new List<CAUserKey>();
+			isAuthorizedForStandalone = HasValidKey(keys, ProductManager.use.standaloneKeyIDs);
+			isAuthorizedForVR = HasValidKey(keys, ProductManager.use.vrKeyIDs);
+			isAuthorizedForZSpace = HasValidKey(keys, ProductManager.use.zSpaceKeyIDs);
+			Debug.Log("Authorized for standalone: " + isAuthorizedForStandalone + ", VR: " + isAuthorizedForVR + ", zSpace: " + isAuthorizedForZSpace);
 			NotificationCenter.DefaultCenter().PostNotification(this, "AuthorizationFlagsHaveBeenUpdated");
 		}
 

@@ -19,6 +19,7 @@ namespace PelteTo
 			PathManager.Init();
 
 			LocalKeyController.use.CheckForStoredKeys();
+			ObvoRa.AuthorizeApplication.use.UpdateFlags();
 			User.use.CheckForRememberMe();
 			CyberDisplay.Init();
 			ApplicationQuitController.Init();

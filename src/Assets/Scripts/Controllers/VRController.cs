@@ -27,6 +27,8 @@ namespace PelteTo
 		private void Awake()
 		{
 			_use = this;
+			if (PlayerPrefs.HasKey("ObvoRa_VREffect"))
+				stereoEffect = PlayerPrefs.GetFloat("ObvoRa_VREffect");
 			NotificationCenter.DefaultCenter().AddObserver(this, "VR_SetStereoEffect");
 			NotificationCenter.DefaultCenter().AddObserver(this, "VR_FlipEyes");
 		}
