@@ -105,6 +105,15 @@ public class SignInTests : PlayerTest, IDisposable
 		Post("ClickLogout");
 		Assert.Null(User.use.currentUser.Email);
 
+		// the plain-text remember-me keys of an older version move to the encrypted store
+		PlayerPrefs.SetString("CA_RememberUser", "ann@example.com"); PlayerPrefs.SetString("CA_RememberPass", "pw1");
+		Post("TryAutoLoginUser");
+		Assert.True(Engine.Until(() => User.use.userIsAuthenticated));
+		Assert.False(PlayerPrefs.HasKey("CA_RememberPass"));
+		Restart(); NewStart();
+		Assert.True(Engine.Until(() => User.use.userIsAuthenticated));
+		Post("ClickLogout");
+
 		Restart(); NewStart();
 		Engine.Seconds(1);
 		Assert.False(User.use.userIsAuthenticated);
@@ -123,6 +132,7 @@ public class SignInTests : PlayerTest, IDisposable
 
 		Register("bob@example.com", "other");
 		Assert.Equal(Color.red, regFeedback.color);
+		Assert.Equal("An account with this email already exists.", regFeedback.text);
 		Assert.True(register.GetComponent<UIButton>().isEnabled);
 		Assert.Single(service.Outbox);
 	}

@@ -32,6 +32,7 @@ public class ManageTOCContent : MonoBehaviour {
 		NotificationCenter.DefaultCenter().AddObserver(this, "OpenSessionToggled");
 		
 		yield return new WaitForSeconds(.5f);
+		if (currContent != CurrentContent.none) yield break; // a section was chosen during the wait
 
 		GameObject prefab = GetPrefabForContent(previousContent);
 		currContent = previousContent;

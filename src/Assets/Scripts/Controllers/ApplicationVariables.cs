@@ -445,7 +445,7 @@ namespace PelteTo
 			{
 				if (!_checkedForShowSlideUrl)
 				{
-					string path = UnityEngine.Application.streamingAssetsPath + @"\SlideURL_on";
+					string path = Path.Combine(UnityEngine.Application.streamingAssetsPath, "SlideURL_on");
 					if (File.Exists(path))
 						_showSlideUrl = true;
 

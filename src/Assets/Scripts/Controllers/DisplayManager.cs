@@ -28,9 +28,10 @@ namespace PelteTo
 
 		public void ToggleFullscreen()
 		{
-			Screen.fullScreen = !Screen.fullScreen;
-			Debug.Log("Fullscreen is " + Screen.fullScreen);
-			if (OnFullscreenFlip != null) OnFullscreenFlip(Screen.fullScreen);
+			bool fullscreen = !Screen.fullScreen; // the switch applies only at the end of the frame
+			Screen.fullScreen = fullscreen;
+			Debug.Log("Fullscreen is " + fullscreen);
+			if (OnFullscreenFlip != null) OnFullscreenFlip(fullscreen);
 		}
 
 		private void Awake()

@@ -117,7 +117,7 @@ namespace PelteTo {
 
         void RefreshLogin() {
             if (currentUser == null) { return; }
-            if (currentUser.Email.Length < 0 || currentUser.Password.Length < 0) { return; }
+            if (string.IsNullOrEmpty(currentUser.Email) || string.IsNullOrEmpty(currentUser.Password)) { return; }
             StartCoroutine(Authenticate(currentUser));
         }
 
@@ -132,6 +132,10 @@ namespace PelteTo {
                 user.Email = PlayerPrefs.GetString("CA_RememberUser");
                 if (PlayerPrefs.HasKey("CA_RememberPass")) {
                     user.Password = PlayerPrefs.GetString("CA_RememberPass");
+                    // Convert the plain-text password to the encrypted remember-me store
+                    PlayerPrefs.SetString("UserToRemember", CryptKeeper.EncryptString(Utilities.Serialize<CAUser>(user), "RememberUser", "SALT_PLACEHOLDER", "IV_PLACEHOLDER"));
+                    PlayerPrefs.SetInt("RememberUser", 1);
+                    PlayerPrefs.DeleteKey("CA_RememberPass");
                     Debug.Log("TryAutoLoginUser: remember user and password found, starting authenticate");
                     StartCoroutine(Authenticate(user));
                 }

@@ -81,7 +81,7 @@ public class EnableRegisterButton : MonoBehaviour
 
 		RemoveObeservers();
 		feedback.color = Color.red;
-		feedback.text = "Pasrse";
+		feedback.text = (string)n.data;
 	}
 
 	void RegistrationIsSeccessful()
