@@ -146,7 +146,7 @@ public class ManageTOCContent : MonoBehaviour {
 		
 		foreach(Transform cd in transform )
 		{
-			cd.SendMessage("Sobuku",SendMessageOptions.DontRequireReceiver);
+			cd.SendMessage("RemoveContent",SendMessageOptions.DontRequireReceiver);
 		}
 		
 		NGUITools.AddChild(gameObject, toAdd);

@@ -113,7 +113,7 @@ public class OpenSessionManager : MonoBehaviour
 
 		foreach(Transform cd in transform )
 		{
-			cd.SendMessage("Sobuku",SendMessageOptions.DontRequireReceiver);
+			cd.SendMessage("RemoveContent",SendMessageOptions.DontRequireReceiver);
 		}
 		
 		NGUITools.AddChild(gameObject, toAdd);

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class TOCContentAnimations : MonoBehaviour {
 		
-	public void Sobuku()
+	public void RemoveContent()
 	{
 		Destroy(gameObject);
 	}
