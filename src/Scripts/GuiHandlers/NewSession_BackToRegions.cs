@@ -7,9 +7,6 @@ public class NewSession_BackToRegions : MonoBehaviour {
 	
 	void OnClick() 
 	{
-
-        Vector3 pos = new Vector3(0, 0, 0);
-
-		iTween.MoveTo(transform.parent.parent.gameObject, iTween.Hash("position", pos, "islocal", true, "time", moveSpeed, "easetype", easeType));
+		iTween.MoveTo(transform.parent.parent.gameObject, iTween.Hash("position", Vector3.zero, "islocal", true, "time", moveSpeed, "easetype", easeType));
 	}
 }

@@ -135,10 +135,10 @@ namespace PelteTo
 					Utilities.SerializeToFile(value.ToString(), "C:\\ProgramData\\QuareRa\\CA_HardwarePlatform.txt");
 				}
 				catch(IOException e) {
-					Debug.LogWarning("Caught IO exception when trying to write CA_HardwarePlatform.txt: "+ e.Message.ToString());
+					Debug.LogWarning("Caught IO exception when trying to write CA_HardwarePlatform.txt: "+ e.Message);
 				}
 				catch(System.Exception e) {
-					Debug.LogWarning("Caught exception when trying to write CA_HardwarePlatform.txt: "+ e.Message.ToString());
+					Debug.LogWarning("Caught exception when trying to write CA_HardwarePlatform.txt: "+ e.Message);
 				}
 			}
 		}

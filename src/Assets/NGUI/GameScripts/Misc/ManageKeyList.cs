@@ -101,8 +101,7 @@ public class ManageKeyList : MonoBehaviour
 
 		GeneralUserKey keyGUI = newObject.GetComponent<GeneralUserKey>();
 		keyGUI.keyName = caKey.KeyTypeName;
-		keyGUI.keyID = caKey.UniqueId.ToString();
-		string dateFormat = "MMM d yyyy";
+		keyGUI.keyID = caKey.UniqueId;
 		keyGUI.created = caKey.RegisterDateTime;
 		keyGUI.myTitle = GetKeyTitle(caKey);
 		keyGUI.daysLeft = caKey.DaysLeft();
@@ -115,7 +114,7 @@ public class ManageKeyList : MonoBehaviour
 
 	string GetKeyTitle(CAUserKey caKey)
 	{
-		if ((int)PelteTo.ProductManager.use.product != (int)PelteTo.ProductManager.Product.ObvoRa)
+		if (PelteTo.ProductManager.use.product != PelteTo.ProductManager.Product.ObvoRa)
 		{
 			if (caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.CSStandalone))
 			{
@@ -189,7 +188,7 @@ public class ManageKeyList : MonoBehaviour
 		nonApplicableKeys = new List<CAUserKey>();
 		int daysLeftOnApplicable = 0;
 		CAUserKey caKeyWithLongestExpiration = null;
-		bool isIOS = (PelteTo.ApplicationVariables.use.osPlatform == ApplicationVariables.OSPlatform.IOS) ? true : false;
+		bool isIOS = PelteTo.ApplicationVariables.use.osPlatform == ApplicationVariables.OSPlatform.IOS;
 		foreach (CAUserKey caKey in PelteTo.User.use.awsSession.UserKeys)
 		{
 			if (IsUserKey(caKey) || IsHardwareKey(caKey))
@@ -290,7 +289,7 @@ public class ManageKeyList : MonoBehaviour
 	void MakeApplicableKeyList_v2(out List<CAUserKey> applicableKeys)
 	{
 		applicableKeys = new List<CAUserKey>();
-		bool isIOS = (PelteTo.ApplicationVariables.use.osPlatform == ApplicationVariables.OSPlatform.IOS) ? true : false;
+		bool isIOS = PelteTo.ApplicationVariables.use.osPlatform == ApplicationVariables.OSPlatform.IOS;
 
 		foreach (CAUserKey caKey in PelteTo.User.use.awsSession.UserKeys)
 		{
@@ -315,7 +314,7 @@ public class ManageKeyList : MonoBehaviour
 
 	bool IsUserKey(CAUserKey caKey)
 	{
-		if ((int)PelteTo.ProductManager.use.product != (int)PelteTo.ProductManager.Product.ObvoRa)
+		if (PelteTo.ProductManager.use.product != PelteTo.ProductManager.Product.ObvoRa)
 		{
 			if ((caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.Demo_30Day)) ||
 			    (caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.CSUser_Expires)))
@@ -347,7 +346,7 @@ public class ManageKeyList : MonoBehaviour
 
 	bool IsHardwareKey(CAUserKey caKey)
 	{
-		if ((int)PelteTo.ProductManager.use.product != (int)PelteTo.ProductManager.Product.ObvoRa)
+		if (PelteTo.ProductManager.use.product != PelteTo.ProductManager.Product.ObvoRa)
 		{
 			if ((caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.CSStandalone)) ||
 			    (caKey.KeyTypeId == KeyTypeIdLookup.use.GetId(KeyTypeIdLookup.KeyTypeName.VREnabled_CS)) ||

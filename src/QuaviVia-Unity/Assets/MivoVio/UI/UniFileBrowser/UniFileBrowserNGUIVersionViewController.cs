@@ -242,9 +242,9 @@ public class UniFileBrowserNGUIVersionViewController : MonoBehaviour
 		bool uiAutoYawEnabled =  windowAutoYawController.enabled;
 		windowAutoYawController.enabled=false;
 		
-		windowFileBrowserGO.transform.localPosition = new Vector3(0,0,0);
-		windowFileBrowserLagPositionGO.transform.localPosition = new Vector3(0,0,0);
-		windowDragTiltController.gameObject.transform.localEulerAngles = new Vector3(0,0,0);
+		windowFileBrowserGO.transform.localPosition = Vector3.zero;
+		windowFileBrowserLagPositionGO.transform.localPosition = Vector3.zero;
+		windowDragTiltController.gameObject.transform.localEulerAngles = Vector3.zero;
 		windowDragTiltController.enabled=uiDragTiltEnabled;
 		windowAutoYawController.enabled=uiAutoYawEnabled;
 		
