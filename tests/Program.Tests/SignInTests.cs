@@ -6,7 +6,7 @@ using ServiceStandIn;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2-5: the login, register and activate panels and the menu scene's controllers, against the service stand-in.
+// The login, register and activate panels and the menu scene's controllers, against the service stand-in.
 public class SignInTests : PlayerTest, IDisposable
 {
 	private class Replies : MonoBehaviour
@@ -184,9 +184,9 @@ public class SignInTests : PlayerTest, IDisposable
 		Assert.Equal("Invalid user name or password.", loginFeedback.text);
 		Assert.Equal(Color.red, loginFeedback.color);
 		Assert.True(login.GetComponent<UIButton>().isEnabled);
-		Post("LoginFailed", 3);
+		Post("LoginFailed", (int)CyberAWSStatusCode.UNHANDLED_EXCEPTION);
 		Assert.Equal("An unhandled exception has occured. Please check the log", loginFeedback.text);
-		Post("LoginFailed", 4);
+		Post("LoginFailed", (int)CyberAWSStatusCode.COULD_NOT_CREATE_ROLE_POLICY);
 		Assert.Equal("Unable to create AWS Federated User", loginFeedback.text);
 
 		service.Stop();
